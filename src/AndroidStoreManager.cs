@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Linq;
 using UniRx;
+using System;
 
 public class AndroidStoreManager : MonoBehaviour
 {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UniRx;
+using System;
 using ObdeNex.AttributeLoader;
 using System.Linq;
 

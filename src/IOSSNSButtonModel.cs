@@ -1,5 +1,6 @@
 using UnityEngine;
 using UniRx;
+using System;
 
 /// <summary>
 /// Posts to Facebook or Twitter through the iOS social manager, or sends a LINE message otherwise.

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using UniRx;
+using System;
 using ObdeNex.AttributeLoader;
 
 /// <summary>

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
+using System;
 
 /// <summary>
 /// Catalogue page with three views (main, outfit list, outfit detail) switched by SetActive; only

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UniRx;
+using System;
 using UnityEngine.UI;
 
 public class LoadingPageController : MonoBehaviour {

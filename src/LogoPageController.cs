@@ -1,5 +1,6 @@
 using UnityEngine;
 using UniRx;
+using System;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 

@@ -87,7 +87,7 @@ public class NeetUI : MonoBehaviour
 	}
 
 	public void ShowNeetClosenessEffect(NeetType.PopupMark popupMark){
-		if(popupMark == NeetType.PopupMark.None){
+		if(popupMark == NeetType.PopupMark.Blank){
 			Debug.Log("親密度上がるエフェクト出さない");
 			return;
 		}else if(popupMark == NeetType.PopupMark.Heart){

@@ -1,6 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using UniRx;
+using System;
  
 /// <summary>
 /// Spawns a visitor 180 seconds after the timer starts, only once the player is level 3 or higher

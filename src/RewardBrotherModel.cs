@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using UniRx;
+using System;
 
 using Ad;
 

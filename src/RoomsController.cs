@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UniRx;
+using System;
 using UnityEngine.UI;
 
 public class RoomsController : MonoBehaviour {
@@ -80,7 +81,7 @@ public class RoomsController : MonoBehaviour {
 
 		//status uiが更新されない事への対処
 		yield return new WaitForSeconds (0.0001f);
-		Linker.Get<MainSceneController> ().UpdateStatusUI (isInitialize: true, dontPlaySE: false);
+		Linker.Get<MainSceneController> ().UpdateStatusUI (isInit: true, runUpdateLevel: false);
 
 	}
 	#endregion

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UniRx;
+using System;
 
 public class SettingPageController : MonoBehaviour {
 

@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using UniRx;
+using System;
 
 public class TouchScreenListener : MonoBehaviour
 {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
+using System;
 
 public class TweenMove : MonoBehaviour
 {

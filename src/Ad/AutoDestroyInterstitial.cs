@@ -2,6 +2,7 @@ using System.Collections;
 using ObdeNex.AttributeLoader;
 using NendUnityPlugin.AD;
 using UniRx;
+using System;
 using UnityEngine;
 
 namespace Ad

@@ -1,6 +1,7 @@
 using System.Collections;
 using ObdeNex.AttributeLoader;
 using UniRx;
+using System;
 using UnityEngine;
 
 namespace Ad
