@@ -375,13 +375,13 @@ namespace UnityEngine
 		public static void Later(Action action) { later.Add(action); }
 
 		/// <summary>Builds a prefab: objects created inside get no messages until instantiated.</summary>
-		public static GameObject Prefab(string name, Action<GameObject> build = null)
+		public static GameObject Prefab(string name, Action<GameObject> build = null, bool ui = false)
 		{
 			var was = buildingPrefab;
 			buildingPrefab = true;
 			try
 			{
-				var go = new GameObject(name);
+				var go = new GameObject(name, ui);
 				build?.Invoke(go);
 				return go;
 			}
@@ -461,7 +461,9 @@ namespace UnityEngine
 			if (obj is GameObject go)
 			{
 				foreach (var child in go.transform.children.ToList()) DestroyNow(child.gameObject);
-				foreach (var c in go.components.ToList()) DestroyNow(c);
+				var comps = go.components.Where(c => !c.destroyed).ToList();
+				foreach (var b in comps.OfType<MonoBehaviour>()) Destroying(b);
+				foreach (var c in comps) c.destroyed = true;
 				go.destroyed = true;
 				go.transform.SetParent(null);
 				allObjects.Remove(go);
@@ -470,15 +472,18 @@ namespace UnityEngine
 			else if (obj is Transform tr) DestroyNow(tr.gameObject);
 			else if (obj is Component c)
 			{
-				if (c is MonoBehaviour b && b.awoken)
-				{
-					if (b.gameObject.activeInHierarchy) Disable(b);
-					b.StopAllCoroutines();
-					Send(b, "OnDestroy", null, false);
-				}
+				if (c is MonoBehaviour b) Destroying(b);
 				c.destroyed = true;
 			}
 			else obj.destroyed = true;
+		}
+
+		static void Destroying(MonoBehaviour b)
+		{
+			if (!b.awoken) return;
+			if (b.gameObject.activeInHierarchy) Disable(b);
+			b.StopAllCoroutines();
+			Send(b, "OnDestroy", null, false);
 		}
 
 		// ---- the frame ----
