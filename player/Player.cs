@@ -28,6 +28,7 @@ public static class Player
 	static readonly Stopwatch clock = new Stopwatch();
 	static double lastFrame;
 	static int reported;
+	static System.Collections.Generic.Dictionary<FieldInfo, object> firstValues;
 
 	/// <summary>Starts afresh: registers the scenes and loads "Boot".</summary>
 	public static void Start(TextWriter output = null, bool realTime = false)
@@ -36,9 +37,14 @@ public static class Player
 		RealTime = realTime;
 		Paused = false;
 		Engine.Reset();
-		// A new start is a new process for the game: its static fields get their first values again.
-		foreach (var t in typeof(GameModel).Assembly.GetTypes())
-			if (t.TypeInitializer != null && !t.ContainsGenericParameters) t.TypeInitializer.Invoke(null, null);
+		// A new start is a new process for the game: its static fields get their first values again (an object
+		// made afresh of the same type, as each of their initializers makes one).
+		var statics = typeof(GameModel).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+			.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)).Where(f => !f.IsLiteral && !f.IsInitOnly);
+		if (firstValues == null) firstValues = statics.ToDictionary(f => f, f => f.GetValue(null));
+		else foreach (var p in firstValues)
+			p.Key.SetValue(null, p.Value == null || p.Value is string || p.Value.GetType().IsValueType ? p.Value
+				: p.Value is Delegate ? null : Activator.CreateInstance(p.Value.GetType()));
 		reported = 0;
 		Input.touches = new Touch[0];
 		Scenes.Register();
@@ -133,7 +139,8 @@ public static class Player
 					Touches(new Touch { position = ScreenCenter, phase = TouchPhase.Began });
 					Touches(new Touch { position = ScreenCenter + new Vector2(dx, 0), phase = TouchPhase.Moved });
 					break;
-				case "click": Click(rest); Step(); break;
+				// The click runs inside the next frame, as the engine's event system does; one more frame starts what it made.
+				case "click": Click(rest); Step(); Step(); break;
 				case "wait": Frames(float.Parse(rest, CultureInfo.InvariantCulture)); break;
 				case "show": Show(); break;
 				case "pause": Engine.Pause(true); Report(); Paused = true; break;
@@ -204,14 +211,16 @@ public static class Player
 		if (method == null) { Out.WriteLine("! no public method " + typeName + "." + methodName + (arg == null ? "()" : "(arg)")); return; }
 		var ps = method.GetParameters();
 		var args = ps.Select((x, i) => i == 0 && arg != null ? Parse(arg, x.ParameterType, c) : x.DefaultValue).ToArray();
-		try
+		Engine.Later(() =>
 		{
-			var result = method.Invoke(c, args);
-			if (result is IEnumerator routine && c is MonoBehaviour mb) mb.StartCoroutine(routine);
-			else if (method.ReturnType != typeof(void) && result != null) Out.WriteLine("= " + result);
-		}
-		catch (TargetInvocationException e) { Engine.Exceptions.Add(e.InnerException); }
-		Report();
+			try
+			{
+				var result = method.Invoke(c, args);
+				if (result is IEnumerator routine && c is MonoBehaviour mb) mb.StartCoroutine(routine);
+				else if (method.ReturnType != typeof(void) && result != null) Out.WriteLine("= " + result);
+			}
+			catch (TargetInvocationException e) { Engine.Exceptions.Add(e.InnerException); }
+		});
 	}
 
 	static Type FindType(string name)
