@@ -285,7 +285,6 @@ public class WorkModel
                     if (adPlaying) return;
 
                     adPlaying = true;
-                    OnSelectedShowAdButton();
                     Linker.Get<AdSelector>().ShowAdCompleted()
                         .Subscribe(_ =>
                         {
@@ -297,6 +296,7 @@ public class WorkModel
                             dialog.MyDialogModel.CloseDialog();
                         })
                         .AddTo(dialog);
+                    OnSelectedShowAdButton();
                 }
             }
             else

@@ -92,7 +92,7 @@ namespace UnityEngine
 			tr.gameObject = this;
 			this.components.Add(tr);
 			isPrefab = Engine.buildingPrefab;
-			Engine.allObjects.Add(this);
+			if (!isPrefab) Engine.allObjects.Add(this);
 			foreach (var t in types) if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
 		}
 
@@ -405,15 +405,17 @@ namespace UnityEngine
 			Debug.LogException(e);
 		}
 
+		// Looked up once per type and name: every frame sends Update to every behaviour.
+		static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+
 		internal static MethodInfo FindMethod(Type type, string name)
 		{
-			for (var t = type; t != null && t != typeof(object); t = t.BaseType)
-			{
-				var m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+			if (methods.TryGetValue((type, name), out var found)) return found;
+			MethodInfo m = null;
+			for (var t = type; t != null && t != typeof(object) && m == null; t = t.BaseType)
+				m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
 					.Where(x => x.Name == name && x.GetParameters().Length <= 1).OrderBy(x => x.GetParameters().Length).FirstOrDefault();
-				if (m != null) return m;
-			}
-			return null;
+			return methods[(type, name)] = m;
 		}
 
 		internal static void Send(MonoBehaviour b, string method, object arg, bool withArg)
