@@ -37,9 +37,11 @@ public static class Player
 		RealTime = realTime;
 		Paused = false;
 		Engine.Reset();
-		// A new start is a new process for the game: its static fields get their first values again (an object
-		// made afresh of the same type, as each of their initializers makes one).
-		var statics = typeof(GameModel).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+		// A new start is a new process for the game and the SDKs: their static fields get their first values again
+		// (an object made afresh of the same type, as each of their initializers makes one).
+		var statics = typeof(GameModel).Assembly.GetTypes()
+			.Concat(typeof(SdkCalls).Assembly.GetTypes().Where(t => !(t.Namespace ?? "").StartsWith("Uni") && t != typeof(iTween)))
+			.Where(t => !t.ContainsGenericParameters)
 			.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)).Where(f => !f.IsLiteral && !f.IsInitOnly);
 		if (firstValues == null) firstValues = statics.ToDictionary(f => f, f => f.GetValue(null));
 		else foreach (var p in firstValues)

@@ -361,7 +361,7 @@ public static class Scenes
 			Set(b, "onlyMatsuLabel", Label(onlyMatsu.transform, "onlyMatsuLabel"));
 			Set(b, "changeClothe", Button(t, "changeClothe"));
 			Fill(b);
-			Off(b, "onlyAkatsukaPrice", "akaAndMatsuPrice", "onlyMatsuPrice", "changeClothe");
+			Off(b, "onlyAkatsukaPrice", "akaAndMatsuPrice", "onlyMatsuPrice", "changeClothe", "blocker");
 		});
 		return Prefab("ShopPage", go =>
 		{
