@@ -7,14 +7,11 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game;
 
 public class AdTests
 {
 	const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
-
-	static void Do(params string[] commands) { foreach (var c in commands) Player.Execute(c); }
-
-	static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 
 	static string Text(DialogUI d, string field) { return ((Text)typeof(DialogUI).GetField(field, Private).GetValue(d)).text; }
 

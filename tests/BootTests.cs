@@ -31,7 +31,7 @@ public class BootTests
 		Assert.Equal(started, status.StartWorkTiming);
 		Assert.True(GameModel.Get<TutorialRecorder>().TutorialCompleted);
 		Assert.Contains("シール貼り", GameModel.Get<UnlockRecorder>().UnlockedWorks);
-		foreach (var c in new[] { "wait 5", "tap", "wait 1" }) Player.Execute(c);
+		Game.Do("wait 5", "tap", "wait 1");
 		Assert.Contains("RoomsController", Capture(Player.Show));
 		Assert.Empty(Engine.Exceptions);
 	}

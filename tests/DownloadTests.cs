@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Game;
 
 public class DownloadTests
 {
@@ -20,8 +21,6 @@ public class DownloadTests
 		RuntimeHelpers.RunClassConstructor(typeof(Game).TypeHandle);
 		return Environment.GetEnvironmentVariable("GAME_SERVERS_DIR");
 	}
-
-	static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 
 	/// <summary>A quit game at level 5, Osomatsu chosen and wearing his second outfit; returns the save folder.</summary>
 	static string LevelFiveSave()

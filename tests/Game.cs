@@ -53,5 +53,10 @@ public static class Game
 		return Start(commands.ToArray());
 	}
 
+	/// <summary>Runs more commands in the game already started.</summary>
+	public static void Do(params string[] commands) { foreach (var c in commands) Player.Execute(c); }
+
+	public static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
 	public static StatusDataRecorder Status { get { return GameModel.Get<StatusDataRecorder>(); } }
 }

@@ -3,11 +3,10 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 public class SettingsTests
 {
-	static void Do(params string[] commands) { foreach (var c in commands) Player.Execute(c); }
-
 	static bool On(string name) { return GameObject.Find(name) != null; }
 
 	/// <summary>The sounds now under the AudioPlayerConsole (clone names).</summary>

@@ -10,12 +10,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Game;
 
 public class ShopTests
 {
 	const int Usual = 0x10100, Pajama = 0x10101, Suit = 0x10102, Jersey = 0x10103;
 
-	static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 	static ItemType Item(int id) { return GameModel.itemList.First(i => i.itemID == id); }
 	static NeetType Oso { get { return MainSceneController.ShowingNeet.MyNeetModel.type; } }
 	static bool On(object c, string field) { return Build.Get<GameObject>(c, field).activeSelf; }

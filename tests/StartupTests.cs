@@ -4,14 +4,11 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game;
 
 // Jobs 2, 3 and 5: start-up, character select (and reselect from the settings page), flicking between the rooms.
 public class StartupTests
 {
-	static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
-
-	static void Do(params string[] commands) { foreach (var c in commands) Player.Execute(c); }
-
 	static bool Active(object page, string field) { return Build.Get<GameObject>(page, field).activeSelf; }
 
 	[Fact]

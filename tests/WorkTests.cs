@@ -5,14 +5,12 @@ using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game;
 
 public class WorkTests
 {
-	static T One<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 	static string Label(Component c, string child) { return c.transform.Find(child).GetComponent<Text>().text; }
 	static bool Active(Component c, string child) { var t = c.transform.Find(child); return t != null && t.gameObject.activeSelf; }
-	static void Do(params string[] commands) { foreach (var c in commands) Player.Execute(c); }
-
 	/// <summary>Restarts on the same save and passes the title to the main page.</summary>
 	static void Restart() { Player.Stop(); Player.Start(new StringWriter()); Do("wait 6", "tap", "wait 3"); }
 
@@ -21,14 +19,14 @@ public class WorkTests
 
 	static void UntilCompleted()
 	{
-		for (int i = 0; i < 40 && One<DialogUI>()?.transform.Find("reward_EXP") == null; i++) { Thread.Sleep(50); Player.Step(); }
+		for (int i = 0; i < 40 && Find<DialogUI>()?.transform.Find("reward_EXP") == null; i++) { Thread.Sleep(50); Player.Step(); }
 	}
 
 	[Fact]
 	public void ListConfirmTimerAndResumedWorkPaysWithTheDrinkBonus()
 	{
 		Game.NewGameWith("Osomatsu", "click TutorialUI.OnClickClose", "click RoomsController.ShowWorkList", "wait 0.2");
-		var list = One<WorkListPage>();
+		var list = Find<WorkListPage>();
 		var works = UnityEngine.Object.FindObjectsOfType<WorkUI>();
 		Assert.Equal(new[] { "袋詰め", "シール貼り", "造花作り", "あて名書き" }, works.Select(w => Label(w, "workName")));
 		Assert.Equal(new[] { false, true, true, true }, works.Select(w => Active(w, "lockCover")));
@@ -36,15 +34,15 @@ public class WorkTests
 
 		// A locked work out of reach: the dialog offers only closing.
 		Do("click WorkUI#2.OnClick");
-		var dialog = One<DialogUI>();
+		var dialog = Find<DialogUI>();
 		Assert.False(Active(dialog, "normalButtons"));
 		Assert.True(Active(dialog, "onlyNoButton"));
 		Do("click DialogUI.OnClickCloseDialog", "click WorkUI#1.OnClick");
-		Assert.Equal("袋詰め", Label(One<DialogUI>(), "title"));
+		Assert.Equal("袋詰め", Label(Find<DialogUI>(), "title"));
 		Do("click DialogUI.OnClickedAnyButton true", "wait 0.2");
-		Assert.Null(One<WorkListPage>());
-		Assert.Equal("bag_working", One<RoomsController>().WorkingItemPos.GetChild(0).GetComponent<Image>().sprite.name);
-		var timer = One<TimerUI>();
+		Assert.Null(Find<WorkListPage>());
+		Assert.Equal("bag_working", Find<RoomsController>().WorkingItemPos.GetChild(0).GetComponent<Image>().sprite.name);
+		var timer = Find<TimerUI>();
 		Thread.Sleep(1100);
 		Player.Step();
 		Assert.True(string.CompareOrdinal(Label(timer, "timeLabel"), "00:00:09") <= 0, Label(timer, "timeLabel"));
@@ -54,15 +52,15 @@ public class WorkTests
 		Game.Status.DrinkCount = 1;
 		Restart();
 		Assert.Equal("袋詰め", WorksController.runningWork.Value.WorkType.FetchWorkName());
-		Assert.NotNull(One<TimerUI>());
+		Assert.NotNull(Find<TimerUI>());
 		UntilCompleted();
-		Assert.Equal("+20", Label(One<DialogUI>(), "reward_EXP"));
+		Assert.Equal("+20", Label(Find<DialogUI>(), "reward_EXP"));
 		Do("click DialogUI.OnClickedAnyButton false", "wait 1");
 		var s = Game.Status;
 		Assert.Equal(new object[] { 30, 45, 0, null }, new object[] { s.TotalExp, s.VirtualMoney, s.DrinkCount, s.RuningWork });
-		Assert.Null(One<TimerUI>());
-		Assert.Equal(0, One<RoomsController>().WorkingItemPos.childCount);
-		Assert.Null(One<DialogUI>());
+		Assert.Null(Find<TimerUI>());
+		Assert.Equal(0, Find<RoomsController>().WorkingItemPos.childCount);
+		Assert.Null(Find<DialogUI>());
 		Assert.Empty(Engine.Exceptions);
 	}
 
@@ -76,16 +74,16 @@ public class WorkTests
 		Do("click RoomsController.ShowWorkList", "click WorkUI#2.OnClick");
 		Thread.Sleep(1600);
 		Do("wait 0.3");
-		Assert.Equal("シール貼り", Label(One<DialogUI>(), "title"));
+		Assert.Equal("シール貼り", Label(Find<DialogUI>(), "title"));
 		Do("click DialogUI.OnClickCloseDialog", "wait 0.1");
-		Assert.Equal("+30", Label(One<DialogUI>(), "reward_Money"));
+		Assert.Equal("+30", Label(Find<DialogUI>(), "reward_Money"));
 		Assert.True(WorksController.canCollectReward);
 
 		// Another start while the reward waits collects it first, then asks to confirm.
 		Do("click WorkUI#1.OnClick", "wait 1");
 		Assert.Equal(30, Game.Status.VirtualMoney);
 		Assert.False(WorksController.canCollectReward);
-		Assert.Equal("所要時間:0.16666666666666666分", Label(One<DialogUI>(), "work_time"));
+		Assert.Equal("所要時間:0.16666666666666666分", Label(Find<DialogUI>(), "work_time"));
 		Assert.Empty(Engine.Exceptions);
 	}
 
@@ -102,14 +100,14 @@ public class WorkTests
 		}
 		s.RealMoney = 7; s.VirtualMoney = 130;
 		Do("click RoomsController.ShowWorkList", "click WorkUI#3.OnClick");
-		Assert.True(Active(One<DialogUI>(), "normalButtons"));
+		Assert.True(Active(Find<DialogUI>(), "normalButtons"));
 		Do("click DialogUI.OnClickedAnyButton true", "wait 1");
 		Assert.Equal(new[] { 2, 30 }, new[] { s.RealMoney, s.VirtualMoney });
 		Assert.Contains("造花作り", GameModel.Get<UnlockRecorder>().UnlockedWorks);
 		var ui = UnityEngine.Object.FindObjectsOfType<WorkUI>()[2];
 		Assert.False(Active(ui, "lockCover"));
 		Assert.NotNull(ui.GetComponent<TweenAnimationConsole>());
-		Assert.Equal("30", Label(One<WorkListPage>(), "akatsukasatsuText"));
+		Assert.Equal("30", Label(Find<WorkListPage>(), "akatsukasatsuText"));
 
 		// An unlocked work is kept on the next start.
 		Restart();
@@ -124,16 +122,16 @@ public class WorkTests
 		Game.NewGameWith("Ichimatsu", "click TutorialUI.OnClickClose", "click RoomsController.ShowWorkList");
 		Game.Status.DrinkCount = 1;
 		Do("click WorkListPage.OnClickDropingButton");
-		Assert.Null(One<DialogUI>());
+		Assert.Null(Find<DialogUI>());
 		Game.Status.DrinkCount = 0;
 		Do("click WorkListPage.OnClickDropingButton", "click DialogUI.OnClickedAnyButton true", "wait 0.2");
-		Assert.NotNull(One<ShopPageController>());
-		Assert.Null(One<WorkListPage>());
-		Assert.Null(One<DialogUI>());
+		Assert.NotNull(Find<ShopPageController>());
+		Assert.Null(Find<WorkListPage>());
+		Assert.Null(Find<DialogUI>());
 		Assert.Empty(Engine.Exceptions);
 	}
 
-	static float BarWidth() { return ((RectTransform)One<RoomsController>().ExpBar.transform.Find("targetImage")).sizeDelta.x; }
+	static float BarWidth() { return ((RectTransform)Find<RoomsController>().ExpBar.transform.Find("targetImage")).sizeDelta.x; }
 
 	[Theory]
 	[InlineData("RATED", 1)]
@@ -150,7 +148,7 @@ public class WorkTests
 		Assert.Equal(400 * 39 / 40f, BarWidth(), 0);
 		GameModel.instance.AddExp(1);
 		Do("wait 1");
-		Assert.Equal(new object[] { 5, 0, "5" }, new object[] { s.Level, s.CacheExp, Label(One<RoomsController>(), "level") });
+		Assert.Equal(new object[] { 5, 0, "5" }, new object[] { s.Level, s.CacheExp, Label(Find<RoomsController>(), "level") });
 		Assert.Equal(0, BarWidth());
 		Assert.NotNull(AndroidRateUsPopUp.Pending);
 		Do("answer rateus " + answer, "wait 0.1");
@@ -206,8 +204,8 @@ public class WorkTests
 	public void MoneyTextAnimationsEndOnTheNewValue(int from, int add, string shown)
 	{
 		Game.NewGameWith("Osomatsu");
-		One<RoomsController>().UpdateMoneyText(from, add);
+		Find<RoomsController>().UpdateMoneyText(from, add);
 		Do("wait 1");
-		Assert.Equal(shown, Label(One<RoomsController>(), "money"));
+		Assert.Equal(shown, Label(Find<RoomsController>(), "money"));
 	}
 }
