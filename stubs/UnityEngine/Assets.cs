@@ -79,44 +79,6 @@ namespace UnityEngine
 		// Reads from the active RenderTexture, which holds nothing.
 		public void ReadPixels(Rect source, int destX, int destY) { }
 		public void Apply() { }
-
-		// A PNG of the texture's size, black.
-		public byte[] EncodeToPNG()
-		{
-			var raw = new MemoryStream();
-			using (var z = new ZLibStream(raw, CompressionLevel.Fastest, true))
-			{
-				var row = new byte[1 + width * 3];
-				for (int y = 0; y < height; y++) z.Write(row, 0, row.Length);
-			}
-			var png = new MemoryStream();
-			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
-			var header = new byte[13];
-			BigEndian(header, 0, width); BigEndian(header, 4, height);
-			header[8] = 8; header[9] = 2;
-			Chunk(png, "IHDR", header);
-			Chunk(png, "IDAT", raw.ToArray());
-			Chunk(png, "IEND", new byte[0]);
-			return png.ToArray();
-		}
-
-		static void BigEndian(byte[] b, int at, int v) { b[at] = (byte)(v >> 24); b[at + 1] = (byte)(v >> 16); b[at + 2] = (byte)(v >> 8); b[at + 3] = (byte)v; }
-
-		static void Chunk(Stream s, string type, byte[] data)
-		{
-			var b = new byte[12 + data.Length];
-			BigEndian(b, 0, data.Length);
-			Encoding.ASCII.GetBytes(type, 0, 4, b, 4);
-			data.CopyTo(b, 8);
-			uint crc = 0xFFFFFFFF;
-			for (int i = 4; i < 8 + data.Length; i++)
-			{
-				crc ^= b[i];
-				for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
-			}
-			BigEndian(b, 8 + data.Length, (int)~crc);
-			s.Write(b, 0, b.Length);
-		}
 	}
 
 	public class RenderTexture : Texture
@@ -157,7 +119,6 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1f;
 		public bool loop;
-		public bool mute;
 		public bool playOnAwake = true;
 		[NonSerialized] bool playing;
 		[NonSerialized] float startedAt;
@@ -171,7 +132,6 @@ namespace UnityEngine
 			Played.Add(clip != null ? clip.name : "");
 		}
 		public void Stop() { playing = false; }
-		public void PlayOneShot(AudioClip one, float volumeScale = 1f) { Played.Add(one != null ? one.name : ""); }
 
 		void OnEnable() { if (playOnAwake) Play(); }
 		void OnDisable() { Stop(); }

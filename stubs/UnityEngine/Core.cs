@@ -44,18 +44,7 @@ namespace UnityEngine
 		}
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Clone(original, parent); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return Instantiate(original, position, rotation, null); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			var clone = (T)Engine.Clone(original, parent);
-			var tr = (clone as GameObject)?.transform ?? (clone as Component)?.transform;
-			if (tr != null) { tr.position = position; tr.rotation = rotation; }
-			return clone;
-		}
 		public static Object Instantiate(Object original) { return Engine.Clone(original, null); }
-		public static Object Instantiate(Object original, Transform parent) { return Engine.Clone(original, parent); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Instantiate<Object>(original, position, rotation, null); }
 
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
@@ -101,7 +90,6 @@ namespace UnityEngine
 		public bool activeSelf { get { return _active; } }
 		public bool activeInHierarchy { get { return _active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 		internal bool inScene { get { return !destroyed && !transform.root.gameObject.isPrefab; } }
-		public bool CompareTag(string t) { return tag == t; }
 
 		public void SetActive(bool value)
 		{
@@ -164,7 +152,6 @@ namespace UnityEngine
 		{
 			foreach (var b in components.OfType<MonoBehaviour>().ToList()) Engine.Send(b, methodName, value, true);
 		}
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { SendMessage(methodName, value); }
 
 		public static GameObject Find(string name)
 		{
@@ -182,13 +169,11 @@ namespace UnityEngine
 			return null;
 		}
 		public static GameObject CreatePrimitive(PrimitiveType type) { return new GameObject(type.ToString()); }
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
 		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.SceneObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
 	}
 
 	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
 	public class Component : Object
 	{
@@ -197,7 +182,6 @@ namespace UnityEngine
 		public Transform transform { get { return _gameObject.transform; } }
 		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 		public override string name { get { return _gameObject != null ? _gameObject.name : base.name; } set { if (_gameObject != null) _gameObject.name = value; else base.name = value; } }
-		public bool CompareTag(string t) { return gameObject.tag == t; }
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
@@ -213,7 +197,6 @@ namespace UnityEngine
 		public Component[] GetComponentsInParent(Type type, bool includeInactive = false) { return gameObject.GetComponentsInParent(type, includeInactive); }
 		public void SendMessage(string methodName) { gameObject.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { gameObject.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { gameObject.SendMessage(methodName, value); }
 	}
 
 	public class Behaviour : Component
@@ -240,8 +223,6 @@ namespace UnityEngine
 		[NonSerialized] internal bool awoken, started;
 		[NonSerialized] internal List<Coroutine> coroutines = new List<Coroutine>();
 
-		public static void print(object message) { Debug.Log(message); }
-		public bool useGUILayout { get; set; }
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
@@ -268,17 +249,6 @@ namespace UnityEngine
 		public void StopCoroutine(IEnumerator routine) { foreach (var c in coroutines.Where(c => c.routine == routine).ToList()) c.Stop(); }
 		public void StopCoroutine(Coroutine routine) { routine?.Stop(); }
 		public void StopAllCoroutines() { foreach (var c in coroutines.ToList()) c.Stop(); }
-
-		public void Invoke(string methodName, float time)
-		{
-			StartCoroutine(InvokeLater(methodName, time));
-		}
-		IEnumerator InvokeLater(string methodName, float time)
-		{
-			yield return new WaitForSeconds(time);
-			Engine.Send(this, methodName, null, false);
-		}
-		public void CancelInvoke() { foreach (var c in coroutines.Where(c => c.routine.GetType().Name.Contains("InvokeLater")).ToList()) c.Stop(); }
 	}
 
 	public class YieldInstruction { }
@@ -352,11 +322,7 @@ namespace UnityEngine
 	{
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
-		public static float unscaledDeltaTime { get { return deltaTime; } }
-		public static float unscaledTime { get { return time; } }
-		public static float realtimeSinceStartup { get { return time; } }
 		public static int frameCount { get; internal set; }
-		public static float timeScale { get; set; } = 1f;
 	}
 
 	/// <summary>The frame loop that the engine runs, driven by the player.</summary>
@@ -694,8 +660,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform FindChild(string name) { return Find(name); }
-		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t._parent) if (t == p) return true; return false; }
 
 		public int GetSiblingIndex() { return _parent == null ? 0 : _parent.children.IndexOf(this); }
 		public void SetSiblingIndex(int index)
@@ -705,7 +669,6 @@ namespace UnityEngine
 			_parent.children.Insert(Math.Max(0, Math.Min(index, _parent.children.Count)), this);
 		}
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
 		public Quaternion localRotation { get { return Quaternion.Euler(localEulerAngles); } set { localEulerAngles = value.eulerAngles; } }
 		public Vector3 eulerAngles { get { return _parent == null ? localEulerAngles : _parent.eulerAngles + localEulerAngles; } set { localEulerAngles = _parent == null ? value : value - _parent.eulerAngles; } }
@@ -722,7 +685,6 @@ namespace UnityEngine
 				localPosition = new Vector3(s.x == 0 ? 0 : d.x / s.x, s.y == 0 ? 0 : d.y / s.y, s.z == 0 ? 0 : d.z / s.z);
 			}
 		}
-		public void Translate(Vector3 delta) { position += delta; }
 
 		internal virtual void CopyTo(Transform t)
 		{
@@ -740,8 +702,6 @@ namespace UnityEngine
 		public Vector2 anchoredPosition { get { return new Vector2(localPosition.x, localPosition.y); } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
 		public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
 		public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
-		public Vector2 offsetMin { get; set; }
-		public Vector2 offsetMax { get; set; }
 
 		internal override void CopyTo(Transform t)
 		{
@@ -768,7 +728,6 @@ namespace UnityEngine.SceneManagement
 		public static void Register(string name, Action build) { builders[name] = build; }
 		public static Scene GetActiveScene() { return new Scene { name = active }; }
 		public static void LoadScene(string name) { pending = name; }
-		public static void LoadScene(int index) { pending = builders.Keys.ElementAt(index); }
 
 		internal static void LoadPending()
 		{
