@@ -19,7 +19,6 @@ namespace UnityEngine
 		[NonSerialized] readonly int id = nextId++;
 
 		public virtual string name { get { return _name; } set { _name = value; } }
-		public int GetInstanceID() { return id; }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
 		static bool Alive(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
@@ -672,7 +671,6 @@ namespace UnityEngine
 
 		public Quaternion localRotation { get { return Quaternion.Euler(localEulerAngles); } set { localEulerAngles = value.eulerAngles; } }
 		public Vector3 eulerAngles { get { return _parent == null ? localEulerAngles : _parent.eulerAngles + localEulerAngles; } set { localEulerAngles = _parent == null ? value : value - _parent.eulerAngles; } }
-		public Quaternion rotation { get { return Quaternion.Euler(eulerAngles); } set { eulerAngles = value.eulerAngles; } }
 		public Vector3 lossyScale { get { return _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale); } }
 		public Vector3 position
 		{
