@@ -113,7 +113,10 @@ public class TapTests
 	public void ADroppedCoinIsCollectedByATapAfterLandingOrByItselfAfterThreeSeconds()
 	{
 		Game.NewGameWith("Osomatsu", "click TutorialUI.OnClickClose", "wait 1");
+		var save = System.Environment.GetEnvironmentVariable("GAME_SAVE_DIR");
 		var pool = Object.FindObjectOfType<RoomsController>().CoinsPool;
+		var money = Object.FindObjectOfType<RoomsController>().transform.Find("money").GetComponent<Text>();
+		Assert.Equal("0", money.text);
 		Player.Execute("click MainSceneController.DropItems");
 		Assert.Equal(1, pool.childCount);
 		Player.Execute("click CoinUI.OnClickCoin");
@@ -125,12 +128,16 @@ public class TapTests
 		Player.Execute("click CoinUI.OnClickCoin");
 		Player.Execute("wait 0.6");
 		Assert.Equal(0, pool.childCount);
+		Assert.Equal("1", money.text);
 
 		Player.Execute("click MainSceneController.DropItems");
 		Player.Execute("wait 2.5");
 		Assert.Equal(1, pool.childCount);
 		Player.Execute("wait 1.2");
 		Assert.Equal(0, pool.childCount);
+		Assert.Equal("2", money.text);
+		Player.Execute("pause");
+		Assert.Contains("\"virtual_money\":2", System.IO.File.ReadAllText(System.IO.Path.Combine(save, "savedata.json")));
 		Assert.Empty(Engine.Exceptions);
 	}
 
