@@ -47,7 +47,7 @@ public class LanteVanAD : MonoBehaviour
 		var newsDialogRect = Linker.Get<GetAnchorsHelper> ().TargetRect ();
 		var CanvasRect = Linker.Get<GetAnchorsHelper> ().CanvasRect ();
 		var x = CanvasRect.x - newsDialogRect.x;
-		var y = CanvasRect.y - CanvasRect.y;
+		var y = CanvasRect.y - newsDialogRect.y;
 
 		int textHeight = 50;
 		

@@ -125,8 +125,12 @@ public class AdTests
 		var web = dialog.GetComponent<WebViewObject>();
 		Assert.True(web.Visible);
 		Assert.Equal("file://" + page, web.Url);
-		// Left and right: half the room beside the news frame (640 - 560) plus a tenth of the screen.
-		Assert.Contains("WebViewObject.SetMargins 104,284,104,150", CallsSince(from));
+		// Half the room beside the news frame (canvas 640 x 1136 less 560 x 800), plus a tenth of the screen's
+		// width at the sides, a quarter of its height on top and 150 below.
+		var canvas = ((RectTransform)GameObject.Find("Canvas").transform).rect;
+		var frame = ((RectTransform)dialog.transform.Find("NewsFrame")).rect;
+		Assert.Equal((640f, 1136f, 560f, 800f), (canvas.width, canvas.height, frame.width, frame.height));
+		Assert.Contains("WebViewObject.SetMargins 104,452,104,318", CallsSince(from));
 		Assert.Empty(Engine.Exceptions);
 	}
 
