@@ -14,8 +14,7 @@ public class LoginBounesController : MonoBehaviour {
     return onCloseLoginBounes ?? (onCloseLoginBounes=new Subject<Unit>());
   }
   public void ShowLoginBounes(){
-    // Only fires the close event right away; no gamble dialog is shown from here.
-    TryCloseLoginBounes();
+    ShowingLoginBounes();
   }
   private void ShowingLoginBounes(){
     var isWorking = GameModel.Get<StatusDataRecorder>()

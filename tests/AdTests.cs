@@ -95,8 +95,8 @@ public class AdTests
 		GameModel.Get<TutorialRecorder>().TutorialCompleted = true;
 		Player.Stop();
 		Player.Start(Player.Out);
-		// From level 5 the loading page waits for the downloads.
-		Do("wait 8", "tap", "wait 2");
+		// From level 5 the loading page waits for the downloads; the login bonus comes before the work list.
+		Do("wait 8", "tap", "wait 2", "click DialogUI.OnClickCloseDialog", "wait 0.2");
 		var dialog = Find<DialogUI>();
 		Assert.Equal("袋詰め", Text(dialog, "title"));
 		Assert.Equal(offered, dialog.transform.Find("normalButtons").gameObject.activeSelf);

@@ -43,12 +43,12 @@ public static class Game
 		return output.ToString();
 	}
 
-	/// <summary>A new game past the title, with the character chosen, on the main page.</summary>
+	/// <summary>A new game past the title, with the character chosen, on the main page, the login bonus closed.</summary>
 	public static string NewGameWith(string character, params string[] more)
 	{
 		NewSave();
 		var commands = new System.Collections.Generic.List<string> { "wait 5", "tap", "wait 1",
-			"click CharacterSelectPageController.OnClickedIcon " + character, "click CharacterSelectPageController.OnStart", "wait 1" };
+			"click CharacterSelectPageController.OnClickedIcon " + character, "click CharacterSelectPageController.OnStart", "wait 1", "click DialogUI.OnClickCloseDialog" };
 		commands.AddRange(more);
 		return Start(commands.ToArray());
 	}

@@ -78,7 +78,7 @@ public class SettingsTests
 		Assert.Equal(-4 * Screen.width, move.localPosition.x, 1);
 		Assert.True(RoomsController.InLivingRoom);
 
-		Do("click TutorialUI.OnClickClose", "wait 0.1");
+		Do("click TutorialUI.OnClickClose", "click DialogUI.OnClickCloseDialog", "wait 0.1");
 		Assert.False(On("Tutorial(Clone)"));
 		Assert.True(GameModel.Get<TutorialRecorder>().TutorialCompleted);
 		Do("flick -300", "wait 1");

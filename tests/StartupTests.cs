@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Game;
 
-// Jobs 2, 3 and 5: start-up, character select (and reselect from the settings page), flicking between the rooms.
+// Jobs 2, 3 and 5: start-up with the login gamble, character select (and reselect from the settings page), flicking between the rooms.
 public class StartupTests
 {
 	static bool Active(object page, string field) { return Build.Get<GameObject>(page, field).activeSelf; }
@@ -54,6 +54,33 @@ public class StartupTests
 		Assert.StartsWith("karamatsu_", MainSceneController.ShowingNeet.NeetSpriteName);
 		var rooms = Find<RoomsController>();
 		Assert.Equal(new[] { "6", "120", "7" }, new[] { "level", "money", "matsu" }.Select(f => Build.Get<Text>(rooms, f).text));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	// On a saved game the login gamble comes first: closing its dialog takes 5 akatsuka below rank 6 (nothing when
+	// there are none) and gives the level times 3 from rank 6; only then is the work list filled.
+	[Theory]
+	[InlineData(0, 7, "ギャンブルで赤塚札を5枚スってしまいました。。。", 2)]
+	[InlineData(0, 0, "ギャンブルで赤塚札を5枚スってしまいました。。。", 0)]
+	[InlineData(55, 7, "ギャンブルで赤塚札を12枚獲得しました", 19)]
+	public void TheLoginGambleIsSettledWhenItsDialogClosesAndThenTheWorkListFills(int closeness, int money, string message, int after)
+	{
+		Game.NewGameWith("Osomatsu", "click TutorialUI.OnClickClose");
+		var save = System.Environment.GetEnvironmentVariable("GAME_SAVE_DIR");
+		Game.Status.GetNeet("Osomatsu").IncreaseCloseness(closeness);
+		Game.Status.Level = 4;
+		Game.Status.VirtualMoney = money;
+		Player.Stop();
+		Player.Start(new StringWriter());
+		Do("wait 6", "tap", "wait 3", "click RoomsController.ShowWorkList");
+		Assert.Equal(message, Find<DialogUI>().transform.Find("message").GetComponent<Text>().text);
+		Assert.Empty(Object.FindObjectsOfType<WorkUI>());
+
+		Do("click WorkListPage.CloseList", "click DialogUI.OnClickCloseDialog", "wait 1", "click RoomsController.ShowWorkList");
+		Assert.Equal(4, Object.FindObjectsOfType<WorkUI>().Length);
+		Assert.Equal(after.ToString(), Find<RoomsController>().transform.Find("money").GetComponent<Text>().text);
+		Do("pause");
+		Assert.Contains("\"virtual_money\":" + after + ",", File.ReadAllText(Path.Combine(save, "savedata.json")));
 		Assert.Empty(Engine.Exceptions);
 	}
 
