@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.Runtime.CompilerServices;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -57,6 +58,12 @@ public static class Game
 	public static void Do(params string[] commands) { foreach (var c in commands) Player.Execute(c); }
 
 	public static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+	/// <summary>The text that the named child of c shows.</summary>
+	public static string Label(Component c, string child) { return c.transform.Find(child).GetComponent<Text>().text; }
+
+	/// <summary>What the current save folder's save file holds.</summary>
+	public static string SavedText() { return File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("GAME_SAVE_DIR"), "savedata.json")); }
 
 	public static StatusDataRecorder Status { get { return GameModel.Get<StatusDataRecorder>(); } }
 }

@@ -66,21 +66,20 @@ public class StartupTests
 	public void TheLoginGambleIsSettledWhenItsDialogClosesAndThenTheWorkListFills(int closeness, int money, string message, int after)
 	{
 		Game.NewGameWith("Osomatsu", "click TutorialUI.OnClickClose");
-		var save = System.Environment.GetEnvironmentVariable("GAME_SAVE_DIR");
 		Game.Status.GetNeet("Osomatsu").IncreaseCloseness(closeness);
 		Game.Status.Level = 4;
 		Game.Status.VirtualMoney = money;
 		Player.Stop();
 		Player.Start(new StringWriter());
 		Do("wait 6", "tap", "wait 3", "click RoomsController.ShowWorkList");
-		Assert.Equal(message, Find<DialogUI>().transform.Find("message").GetComponent<Text>().text);
+		Assert.Equal(message, Label(Find<DialogUI>(), "message"));
 		Assert.Empty(Object.FindObjectsOfType<WorkUI>());
 
 		Do("click WorkListPage.CloseList", "click DialogUI.OnClickCloseDialog", "wait 1", "click RoomsController.ShowWorkList");
 		Assert.Equal(4, Object.FindObjectsOfType<WorkUI>().Length);
-		Assert.Equal(after.ToString(), Find<RoomsController>().transform.Find("money").GetComponent<Text>().text);
+		Assert.Equal(after.ToString(), Label(Find<RoomsController>(), "money"));
 		Do("pause");
-		Assert.Contains("\"virtual_money\":" + after + ",", File.ReadAllText(Path.Combine(save, "savedata.json")));
+		Assert.Contains("\"virtual_money\":" + after + ",", SavedText());
 		Assert.Empty(Engine.Exceptions);
 	}
 

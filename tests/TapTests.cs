@@ -19,7 +19,6 @@ public class TapTests
 	public void TapsRaiseClosenessToARankUpWithCommentMarksAndUnlocksInTheSave()
 	{
 		Game.NewGameWith("Osomatsu", "click TutorialUI.OnClickClose", "wait 1");
-		var save = System.Environment.GetEnvironmentVariable("GAME_SAVE_DIR");
 		var neet = MainSceneController.ShowingNeet;
 		var oso = Game.Status.GetNeet("Osomatsu");
 
@@ -59,7 +58,7 @@ public class TapTests
 		Assert.True(Bubble == null);
 
 		Player.Execute("pause");
-		var text = System.IO.File.ReadAllText(System.IO.Path.Combine(save, "savedata.json"));
+		var text = Game.SavedText();
 		var status = (IDictionary)((IDictionary)((IDictionary)MiniJSON.Json.Deserialize(text))["data"])["status"];
 		var ids = ((IList)status["itemIDList"]).Cast<object>().Select(System.Convert.ToInt32).ToList();
 		Assert.Contains(0x20103, ids);
@@ -113,10 +112,9 @@ public class TapTests
 	public void ADroppedCoinIsCollectedByATapAfterLandingOrByItselfAfterThreeSeconds()
 	{
 		Game.NewGameWith("Osomatsu", "click TutorialUI.OnClickClose", "wait 1");
-		var save = System.Environment.GetEnvironmentVariable("GAME_SAVE_DIR");
-		var pool = Object.FindObjectOfType<RoomsController>().CoinsPool;
-		var money = Object.FindObjectOfType<RoomsController>().transform.Find("money").GetComponent<Text>();
-		Assert.Equal("0", money.text);
+		var rooms = Object.FindObjectOfType<RoomsController>();
+		var pool = rooms.CoinsPool;
+		Assert.Equal("0", Game.Label(rooms, "money"));
 		Player.Execute("click MainSceneController.DropItems");
 		Assert.Equal(1, pool.childCount);
 		Player.Execute("click CoinUI.OnClickCoin");
@@ -128,16 +126,16 @@ public class TapTests
 		Player.Execute("click CoinUI.OnClickCoin");
 		Player.Execute("wait 0.6");
 		Assert.Equal(0, pool.childCount);
-		Assert.Equal("1", money.text);
+		Assert.Equal("1", Game.Label(rooms, "money"));
 
 		Player.Execute("click MainSceneController.DropItems");
 		Player.Execute("wait 2.5");
 		Assert.Equal(1, pool.childCount);
 		Player.Execute("wait 1.2");
 		Assert.Equal(0, pool.childCount);
-		Assert.Equal("2", money.text);
+		Assert.Equal("2", Game.Label(rooms, "money"));
 		Player.Execute("pause");
-		Assert.Contains("\"virtual_money\":2", System.IO.File.ReadAllText(System.IO.Path.Combine(save, "savedata.json")));
+		Assert.Contains("\"virtual_money\":2", Game.SavedText());
 		Assert.Empty(Engine.Exceptions);
 	}
 

@@ -9,7 +9,6 @@ using static Game;
 
 public class WorkTests
 {
-	static string Label(Component c, string child) { return c.transform.Find(child).GetComponent<Text>().text; }
 	static bool Active(Component c, string child) { var t = c.transform.Find(child); return t != null && t.gameObject.activeSelf; }
 	/// <summary>Restarts on the same save and passes the title and the login bonus to the main page.</summary>
 	static void Restart() { Player.Stop(); Player.Start(new StringWriter()); Do("wait 6", "tap", "wait 3", "click DialogUI.OnClickCloseDialog"); }
