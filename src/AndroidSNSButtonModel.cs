@@ -4,7 +4,7 @@ using UnityEngine;
 /// Shares through Facebook, Twitter or a generic Android share intent, chosen by the type string
 /// given at construction.
 /// </summary>
-public class AndroidSNSButtonModel
+public class AndroidSNSButtonModel : System.IDisposable
 {
 	System.Action fbCallBack;
 	string type = string.Empty;
@@ -15,14 +15,14 @@ public class AndroidSNSButtonModel
 
 		if (type == "FaceBook")
 		{
-			// Only the "FaceBook" type subscribes, so the finalizer unsubscribes under the same
-			// check.
+			// Only the "FaceBook" type subscribes, so Dispose unsubscribes under the same check;
+			// the model disposes itself once its post is done or its login fails.
 			SPFacebook.OnAuthCompleteAction += FacebookAuthComplete;
 			SPFacebook.OnPostingCompleteAction += FacebookPostingComplete;
 		}
 	}
 
-	~AndroidSNSButtonModel()
+	public void Dispose()
 	{
 		if (type == "FaceBook")
 		{
@@ -38,14 +38,19 @@ public class AndroidSNSButtonModel
 		{
 			fbCallBack();
 		}
-		// Cleared on every auth result, success or not, so a failed login lets the next post
-		// attempt start a new login.
+		// Cleared on every auth result, success or not; a failed login ends this model's share, and
+		// the next share makes a new model.
 		fbCallBack = null;
+		if (!obj.IsSucceeded)
+		{
+			Dispose();
+		}
 	}
 
 	void FacebookPostingComplete(FB_PostResult obj)
 	{
 		Debug.Log("AndroidSNSButtonModel FacebookPostingComplete " + obj.IsSucceeded);
+		Dispose();
 	}
 
 	void FacebookTryPostImage(Texture2D tex, string message = "")

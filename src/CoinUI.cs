@@ -54,6 +54,7 @@ public class CoinUI:MonoBehaviour {
 	/// </summary>
 	private void PlayCollectAnimaiton () {
 		countdown.Dispose ();
+		canTouch = false;
 
 		tween.TargetPos = new Vector3 (0f, 500f, 0f);
 		tween.TargetObject = this.gameObject;

@@ -24,8 +24,7 @@ public class DialogController : MonoBehaviour {
   [SerializeField] GameObject workCompletedPrefab;
   [SerializeField] GameObject noHavingMatsuPrefab;
   /// <summary>
-  /// Set by every Create method except CreateBuyWorkDialog, and cleared when the showing dialog is
-  /// destroyed.
+  /// Set by every Create method, and cleared when the showing dialog is destroyed.
   /// </summary>
   bool dialogOn;
   public bool DialogOn
@@ -182,6 +181,7 @@ public class DialogController : MonoBehaviour {
     myUI.ShowWorkLevel(workLV);
     myUI.ShowWorkBuyMatsu(buyMatsu);
     myUI.ShowWorkBuyMoney(buyMoney);
+    dialogOn = true;
 
     myUI.MyDialogModel.OnClose()
       .Subscribe(_=>DestroyShowingDialog())

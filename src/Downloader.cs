@@ -175,6 +175,7 @@ public class Downloader : AttributeLoaderBaseBehaviour
                 // it.
                 RemoveVersionFromLocalIfLocalLoad();
             }
+            www.Dispose();
         }
         else
         {
@@ -204,6 +205,7 @@ public class Downloader : AttributeLoaderBaseBehaviour
                 Error = www.error;
                 RemoveVersionFromLocalIfLocalLoad();
             }
+            www.Dispose();
         }
     }
 

@@ -5,7 +5,7 @@ using System;
 /// <summary>
 /// Posts to Facebook or Twitter through the iOS social manager, or sends a LINE message otherwise.
 /// </summary>
-public class IOSSNSButtonModel
+public class IOSSNSButtonModel : IDisposable
 {
 	string type = string.Empty;
 	Subject<bool> onPosted;
@@ -36,7 +36,10 @@ public class IOSSNSButtonModel
 		return onPosted = onPosted ?? new Subject<bool> ();
 	}
 
-	~IOSSNSButtonModel()
+	/// <summary>
+	/// The static events hold this model, so whoever made it releases it here when done with it.
+	/// </summary>
+	public void Dispose()
 	{
 		// Unsubscribing from an event the instance never joined has no effect, so all three are
 		// removed unconditionally.

@@ -34,6 +34,9 @@ public class LanteVanAD : MonoBehaviour
 		}
 
 		var one = popup ["1"] as IDictionary;
+		if (one == null) {
+			yield break;
+		}
 		string imgVal = one ["img"].ToString ();
 		string urlVal = one ["url"].ToString ();
 		string textVal = one ["text"].ToString ();

@@ -22,9 +22,8 @@ public class LotteryConsole : MonoBehaviour
             return false;
         }
 
-		// The int draw is in 0..99 and <= lets the boundary fail too, e.g. 30 fails on 31 of the
-		// 100 draws.
-		if (UnityEngine.Random.Range(0, 100) <= failProbability) {
+		// The int draw is in 0..99, so 30 fails on 30 of the 100 draws.
+		if (UnityEngine.Random.Range(0, 100) < failProbability) {
 			return false;
 		}
         return true;

@@ -96,7 +96,7 @@ public class MainSceneController : MonoBehaviour {
             Destroy(selectPage);
         } 
         ShowDebugLabel("main page");
-        if (showingNeet != null) Destroy(showingNeet);
+        if (showingNeet != null) Destroy(showingNeet.gameObject);
 
         // The one-frame path also initializes AdSelector and closes the settings page, but skips
         // the review prompt.
@@ -340,11 +340,12 @@ public class MainSceneController : MonoBehaviour {
             return;
         }
 
-        //BGM
-        PlayMainBGM();
         canMovejobPage = false;
         shop.GetComponent<ShopPageController>().OnClose()
         .Subscribe(_ =>{
+            //BGM
+            PlayMainBGM();
+
             canMovejobPage = true;
             Destroy(shop);
         }).AddTo(shop);

@@ -94,6 +94,7 @@ public class MultiDownloader : MonoBehaviour
     {
         this.dict.Clear();
         this.succeedCount.Value = 0;
+        this.progress.Value = 0;
 
         // With 4 names each success adds 0.25. An empty list makes this infinite, but the loop
         // then never runs and Progress is set to 1.

@@ -91,11 +91,21 @@ public class MyLocalPushNotification : MonoBehaviour
     INotification notification;
     
     /// <summary>
-    /// The Android backend is always used, whatever the platform.
+    /// The backend of the platform; elsewhere, such as in the editor, notifications are only logged.
     /// </summary>
     void Awake()
     {
-        notification = new AndroidNotification();
+        switch (Application.platform) {
+        case RuntimePlatform.IPhonePlayer:
+            notification = new IOSNotification();
+            break;
+        case RuntimePlatform.Android:
+            notification = new AndroidNotification();
+            break;
+        default:
+            notification = new LogNotification();
+            break;
+        }
     }
 
     /// <summary>

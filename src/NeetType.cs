@@ -109,7 +109,7 @@ public class NeetType
             {
                 Cloth = GameModel.itemList.First(item => item.itemID == clothItemID);
             }
-            catch { Debug.LogError("Error! clothItemID not found. clothItemID:0x" + clothItemID.ToString("x5")); }
+            catch { Debug.LogError("Error! clothItemID not found. clothItemID:0x" + clothItemID.ToString("x5")); Cloth = GetItemList(ItemType.Kind.Cloth)[0]; }
         }
 
         LotPoseFace();
@@ -144,9 +144,8 @@ public class NeetType
         while (rankUpThreshold <= Closeness)
         {
             Rank += 1;
-            // This indexes the list directly, so passing the last threshold goes out of range
-            // unless the list ends with an unreachable value.
-            rankUpThreshold = GameModel.rankThresholdList[Rank - 1];
+            // Past the last threshold, as in the constructor, no rank is left to reach.
+            rankUpThreshold = Rank - 1 < GameModel.rankThresholdList.Count ? GameModel.rankThresholdList[Rank - 1] : int.MaxValue;
             // The key is the first letter of the kind plus a two-digit rank, for example "O03".
             string key = kind.ToString().Substring(0, 1)+ Rank.ToString("00");
             comment = GameModel.rankUpCommentTable[key];

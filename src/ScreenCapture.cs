@@ -50,8 +50,9 @@ public class ScreenCapture : MonoBehaviour {
    		// Restores the camera target and active texture so that later rendering is unaffected.
    		cam.targetTexture = currentTargetTexture;
    		RenderTexture.active = currentActiveRT;
+   		Destroy(render_tex);
    		
-   		// The new Texture2D goes to the callback; the RenderTexture is never released.
+   		// The new Texture2D goes to the callback.
    		capturedDelegate(tex2d);
    	}
    	

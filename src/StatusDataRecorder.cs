@@ -181,8 +181,8 @@ public class StatusDataRecorder : MonoBehaviour, IRecorder {
         virtualMoney = Convert.ToInt32(data["virtual_money"]);
         realMoney = Convert.ToInt32(data["real_money"]);
         selectedNeetName = Convert.ToString(data["selected_neet_name"]);
-        addExpMultiple = Convert.ToInt32(data["add_exp_multiple"]);
-        addMoneyMultipe = Convert.ToInt32(data["add_money_multiple"]);
+        addExpMultiple = Convert.ToSingle(data["add_exp_multiple"]);
+        addMoneyMultipe = Convert.ToSingle(data["add_money_multiple"]);
         bgmOff = Convert.ToBoolean(data["bgm_off"]);
         seOff = Convert.ToBoolean(data["se_off"]);
         totalExp = Convert.ToInt32(data["total_exp"]);

@@ -81,6 +81,15 @@ public class TimerModel : MonoBehaviour
 
     }
 
+    /// <summary>
+    /// A timer destroyed while it runs no longer blocks the next one.
+    /// </summary>
+    void OnDestroy()
+    {
+        if (timeOver != null)
+            timerRunning = false;
+    }
+
     public static int Seconds(int second)
     {
         return second;

@@ -86,9 +86,8 @@ public class TweenAnimationConsole : MonoBehaviour
             ResetLoopFlag();
             return;
         }
-        // The completion callback targets targetObject, so ScaleChangeCompleted is looked up on
-        // that object and must exist there.
-        iTween.ScaleTo(targetObject, iTween.Hash("scale", Vector3.one * scaleMultiple, "delay", delay, "time", time, "easeType", "easeInOutBack", "loopType", ApplyLoopType(), "oncomplete", "ScaleChangeCompleted", "oncompletetarget", targetObject));
+        // The completion callback targets this console's object, where ScaleChangeCompleted is.
+        iTween.ScaleTo(targetObject, iTween.Hash("scale", Vector3.one * scaleMultiple, "delay", delay, "time", time, "easeType", "easeInOutBack", "loopType", ApplyLoopType(), "oncomplete", "ScaleChangeCompleted", "oncompletetarget", gameObject));
         ResetLoopFlag();
     }
 
@@ -125,9 +124,9 @@ public class TweenAnimationConsole : MonoBehaviour
 
     public void PlayRotationAnimation()
     {
-        // targetAngle gives absolute Euler angles; RotateCompleted is looked up on targetObject,
-        // not on this console.
-        iTween.RotateTo(targetObject, iTween.Hash("rotation", targetAngle, "delay", delay, "time", time, "loopType", ApplyLoopType(), "oncomplete", "RotateCompleted", "oncompletetarget", targetObject));
+        // targetAngle gives absolute Euler angles; RotateCompleted is looked up on this console's
+        // object.
+        iTween.RotateTo(targetObject, iTween.Hash("rotation", targetAngle, "delay", delay, "time", time, "loopType", ApplyLoopType(), "oncomplete", "RotateCompleted", "oncompletetarget", gameObject));
         ResetLoopFlag();
     }
 

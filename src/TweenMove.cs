@@ -16,9 +16,8 @@ public class TweenMove : MonoBehaviour
 
 public void init(Vector3 TargetPos, float Times, float Delay, iTween.LoopType LoopType, bool isRectTransform)
 {
-    // The start point is localPosition even in RectTransform mode, where the update writes
-    // anchoredPosition3D.
-    originalPos = gameObject.transform.localPosition;
+    // The start point is read where the update writes: anchoredPosition3D in RectTransform mode.
+    originalPos = isRectTransform ? gameObject.GetComponent<RectTransform>().anchoredPosition3D : gameObject.transform.localPosition;
     this.isRectTransform = isRectTransform;
     // Moving and Completed are called by name through iTween messages.
     iTween.ValueTo(gameObject, iTween.Hash(
@@ -35,7 +34,7 @@ public void init(Vector3 TargetPos, float Times, float Delay, iTween.LoopType Lo
 
 public void ResetTweenMove()
 {
-    gameObject.transform.localPosition = originalPos;
+    Moving(originalPos);
     Destroy(GetComponent<TweenMove>());
 }
 

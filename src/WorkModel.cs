@@ -260,8 +260,8 @@ public class WorkModel
         dialog.MyDialogModel.OnClickedDialogButton().Subscribe(flag =>
         {
             // The drink bonus is used on any button press, before the ad choice, so it stacks with
-            // the ad's ×2, for example 1.5 × 2 = 3×.
-            if (GameModel.Get<StatusDataRecorder>().DrinkCount > 0)
+            // the ad's ×2, for example 1.5 × 2 = 3×; a press while the ad plays uses none.
+            if (!adPlaying && GameModel.Get<StatusDataRecorder>().DrinkCount > 0)
             {
                 GameModel.Get<StatusDataRecorder>().AddExpMultipe *= 1.5f;
                 GameModel.Get<StatusDataRecorder>().AddMoneyMultipe *= 1.5f;

@@ -34,8 +34,6 @@ public class WorksController : MonoBehaviour {
 
     private GameObject showingItem = null;
 
-    private IDisposable workEnd = null;
-
 
     void Start() {
         Linker.Get<Ad.AdSelector>().InitCompleted()
@@ -59,6 +57,7 @@ public class WorksController : MonoBehaviour {
                     return;
                 }
 
+                IDisposable workEnd = null;
                 workEnd = work.OnComplete()
                     .Subscribe(_ => {
                          // Set on completion and never reset here; whoever collects the reward

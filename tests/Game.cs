@@ -57,6 +57,16 @@ public static class Game
 	/// <summary>Runs more commands in the game already started.</summary>
 	public static void Do(params string[] commands) { foreach (var c in commands) Player.Execute(c); }
 
+	/// <summary>Runs the action and returns what the game logged meanwhile.</summary>
+	public static string Logged(Action action)
+	{
+		var was = Console.Error;
+		var log = new StringWriter();
+		Console.SetError(log);
+		try { action(); } finally { Console.SetError(was); }
+		return log.ToString();
+	}
+
 	public static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 
 	/// <summary>The text that the named child of c shows.</summary>

@@ -95,22 +95,26 @@ public class SettingsTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	static string Reminders(string log)
+	{
+		return string.Join("\n", log.Split('\n').Where(l => l.Contains("LogOnly")).Select(l => l.Substring(l.IndexOf("LogOnly"))));
+	}
+
 	[Fact]
 	public void PauseAndQuitScheduleTheRemindersAndResumeCancelsThem()
 	{
 		Game.NewGameWith("Karamatsu");
-		var expected = PushMessage.ReadDefinitions().Select(d => "おそ松さん | " + d.message + " | " + d.delaySeconds).ToArray();
+		// This host is an editor, where the reminders are only logged and no device plug-in is called.
+		var expected = PushMessage.ReadDefinitions().Select(d => "LogOnlyNotification Schedule: delaySeconds=" + d.delaySeconds + " message=" + d.message).ToArray();
 		Assert.Equal(new[] { 86400, 259200, 604800 }, PushMessage.ReadDefinitions().Select(d => d.delaySeconds));
 		AndroidNotificationManager.Scheduled.Clear();
-		Do("pause");
-		Assert.Equal(expected, AndroidNotificationManager.Scheduled);
-		// A second pause replaces them rather than adding.
-		Do("pause");
-		Assert.Equal(expected, AndroidNotificationManager.Scheduled);
-		Do("resume");
+		const string cancel = "LogOnlyNotification Cancel all notifications";
+		// Those of an earlier pause are cancelled first.
+		var scheduled = cancel + "\n" + string.Join("\n", expected);
+		Assert.Equal(scheduled, Reminders(Logged(() => Do("pause"))));
+		Assert.Equal(cancel, Reminders(Logged(() => Do("resume"))));
+		Assert.Equal(scheduled, Reminders(Logged(Player.Stop)));
 		Assert.Empty(AndroidNotificationManager.Scheduled);
-		Player.Stop();
-		Assert.Equal(expected, AndroidNotificationManager.Scheduled);
 		Assert.Empty(Engine.Exceptions);
 	}
 }

@@ -131,7 +131,10 @@ public class TapTests
 		Player.Execute("click MainSceneController.DropItems");
 		Player.Execute("wait 2.5");
 		Assert.Equal(1, pool.childCount);
-		Player.Execute("wait 1.2");
+		// A tap during the collect move that the timer started does not start it again.
+		Player.Execute("wait 0.7");
+		Assert.Contains("コインクリックできない", Game.Logged(() => Player.Execute("click CoinUI.OnClickCoin")));
+		Player.Execute("wait 0.3");
 		Assert.Equal(0, pool.childCount);
 		Assert.Equal("2", Game.Label(rooms, "money"));
 		Player.Execute("pause");

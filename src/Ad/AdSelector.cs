@@ -81,7 +81,6 @@ namespace Ad
             }
 
             Debug.Log("AdSelector phase 4");
-            IDisposable workDialogDisposable = null;
             Debug.LogError("****** ad 1");
             // Each new running work gets its own subscription, which is disposed after its first
             // ad request so one work shows at most one ad.
@@ -90,6 +89,7 @@ namespace Ad
                 .Subscribe(work =>
                 {
                     Debug.LogError("****** ad 2");
+                    IDisposable workDialogDisposable = null;
                     workDialogDisposable = work.OnSelectShowAd().Subscribe(_ =>
                     {
                         Show();
@@ -133,11 +133,11 @@ namespace Ad
             b = Linker.Get<RewardBrotherController>();
 
             // ブラザー広告
-            IDisposable brotherDisposable = null;
             b.CreateRewardBrotherAsObservable()
                 .Subscribe(brotherUI =>
                 {
                     Debug.Log("AdSelector CreateRewardBrotherAsObservable");
+                    IDisposable brotherDisposable = null;
                     brotherDisposable = brotherUI.MyBrother.OnClickiPlayAd()
                         .Subscribe(_ =>
                         {

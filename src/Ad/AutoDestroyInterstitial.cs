@@ -51,9 +51,10 @@ namespace Ad
                         {
                             Debug.LogError("*****nend show failed");
                             // The coroutine was started by name, so it must also be stopped by
-                            // name; on failure the video ad is used instead.
+                            // name; on failure the video ad is used instead and this object goes.
                             StopCoroutine("TimeOut");
                             Linker.Get<AdSelector>().ShowOnlyVideoAd();
+                            Destroy(this.gameObject);
                         }
                     })
                     .AddTo(this);

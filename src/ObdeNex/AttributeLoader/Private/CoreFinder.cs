@@ -117,7 +117,7 @@ namespace ObdeNex.AttributeLoader.Private
 
         private bool IsMatch(Transform transform, string path)
         {
-            string leaf = System.IO.Path.GetFileName(path);
+            string leaf = path.Substring(path.LastIndexOf('/') + 1);
             if (Compare(transform.name, leaf))
             {
                 int remain = path.Length - (leaf.Length + 1);

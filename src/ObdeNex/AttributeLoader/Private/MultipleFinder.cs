@@ -123,7 +123,7 @@ namespace ObdeNex.AttributeLoader.Private
                     {
                         foreach (var one in this.result)
                         {
-                            dict.Add(one.name, one);
+                            dict[one.name] = one;
                         }
                     }
                     this.SetValue(this.mono, dict);
