@@ -16,6 +16,7 @@ public class BootTests
 		var item = GameModel.itemList.First(i => status.GetHavingItemNum(i.itemID) == 0).itemID;
 		var started = DateTime.Now.AddSeconds(-3);
 		status.Level = 4; status.TotalExp = 123; status.VirtualMoney = 500; status.RealMoney = 30; status.DrinkCount = 2;
+		status.AddExpMultipe = 1.5f; status.AddMoneyMultipe = 3f;
 		status.AddItem(item, 1);
 		status.RuningWork = GameModel.instance.AllWorkTypes[0];
 		status.StartWorkTiming = started;
@@ -27,6 +28,7 @@ public class BootTests
 		status = Game.Status;
 		Assert.Equal(new object[] { 4, 123, 500, 30, 2, "Choromatsu", 1 },
 			new object[] { status.Level, status.TotalExp, status.VirtualMoney, status.RealMoney, status.DrinkCount, status.SelectedNeetName, status.GetHavingItemNum(item) });
+		Assert.Equal(new[] { 1.5f, 3f }, new[] { status.AddExpMultipe, status.AddMoneyMultipe });
 		Assert.Equal("袋詰め", status.RuningWork.FetchWorkName());
 		Assert.Equal(started, status.StartWorkTiming);
 		Assert.True(GameModel.Get<TutorialRecorder>().TutorialCompleted);

@@ -128,6 +128,24 @@ public class DownloadTests
 	}
 
 	[Fact]
+	public void ARetryAfterSomeBundlesCameCountsItsProgressFromNothing()
+	{
+		LevelFiveSave();
+		var servers = ServersWith("versions.json", File.ReadAllText(Path.Combine(Servers, "resources.example", "Android", "versions.json")));
+		File.Delete(Path.Combine(servers, "resources.example", "Android", "1", "todomatsu"));
+		using (new ServersAt(servers))
+		{
+			Game.Start("wait 3");
+			Assert.True(FailureDialogShown());
+		}
+		Player.Execute("click DialogUI.OnClickCloseDialog");
+		Assert.InRange(Linker.Get<Download>().Progress.Value, 0f, 0.5f);
+		Player.Execute("wait 4");
+		Assert.Equal(1f, Linker.Get<Download>().Progress.Value);
+		Assert.False(FailureDialogShown());
+	}
+
+	[Fact]
 	public void RemoteAndLocalUrls()
 	{
 		Game.NewSave();

@@ -161,6 +161,16 @@ public class TapTests
 		top.IncreaseCloseness(1000);
 		Assert.Equal(6, top.Rank);
 		Assert.Equal("", top.GetAndClearComment());
+		// Thresholds that all can be reached: past the last one no rank is left to reach.
+		var thresholds = GameModel.rankThresholdList;
+		thresholds.RemoveAt(thresholds.Count - 1);
+		try
+		{
+			var last = Neet("Karamatsu", 54);
+			last.IncreaseCloseness(1000);
+			Assert.Equal(6, last.Rank);
+		}
+		finally { thresholds.Add(int.MaxValue); }
 
 		var k = Neet("Karamatsu", 9);
 		k.IncreaseCloseness(1);
