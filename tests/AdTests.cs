@@ -144,18 +144,15 @@ public class AdTests
 		Directory.CreateDirectory(Path.Combine(servers, "ad.example"));
 		if (answer != null) File.WriteAllText(Path.Combine(servers, "ad.example", "getad.php"), answer);
 		var was = Environment.GetEnvironmentVariable("GAME_SERVERS_DIR");
-		var log = new StringWriter();
-		var err = Console.Error;
+		string log;
 		try
 		{
 			Game.NewGameWith("Osomatsu");
 			Environment.SetEnvironmentVariable("GAME_SERVERS_DIR", servers);
-			Console.SetError(log);
-			Do("click RoomsController.OnClickNewsIcon", "wait 1");
+			log = Logged(() => Do("click RoomsController.OnClickNewsIcon", "wait 1"));
 		}
 		finally
 		{
-			Console.SetError(err);
 			Environment.SetEnvironmentVariable("GAME_SERVERS_DIR", was);
 		}
 		var page = Path.Combine(Application.persistentDataPath, "tmp.html");
@@ -170,7 +167,7 @@ public class AdTests
 		}
 		else
 		{
-			Assert.Contains("[Error] " + logged, log.ToString().Replace("\r", ""));
+			Assert.Contains("[Error] " + logged, log.Replace("\r", ""));
 			Assert.False(File.Exists(page));
 			Assert.Null(web);
 		}

@@ -80,12 +80,9 @@ public class ShopTests
 		Assert.StartsWith("BuyMatsuDialog", Dialog());
 		Find<DialogUI>().GetComponent<ShopController>().BuyMatsu(3);
 		Player.Step();
-		var was = Console.Error;
-		var log = new StringWriter();
-		Console.SetError(log);
-		try { Yes(); } finally { Console.SetError(was); }
+		var log = Game.Logged(Yes);
 		Assert.Contains("AndroidInAppPurchaseManager.purchase com.dalrenix.pinesprt.60", SdkCalls.Recorded);
-		Assert.Contains("Product Purchase Failed", log.ToString());
+		Assert.Contains("Product Purchase Failed", log);
 		Assert.Equal(130, s.RealMoney);
 
 		Player.Execute("click ShopPageController.CloseShopPage");
