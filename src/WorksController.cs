@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UniRx;
 using System;
 using UnityEngine.UI;
-using DeviceNativePlugin;
 
 /// <summary>
 /// Owns the list of side jobs: builds a model per job type once, restores the job left running, and

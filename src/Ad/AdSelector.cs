@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Pareto;
 using ObdeNex.AttributeLoader;
 using UniRx;
 using UnityEngine;
