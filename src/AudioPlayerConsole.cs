@@ -123,8 +123,8 @@ public class AudioPlayerConsole : MonoBehaviour
         {
             return;
         }
-		var source1 = Linker.Get<CloneObjectCreater>().Create(source, transform);
-        var component = source1.GetComponent<AudioSource>();
+		var clone = Linker.Get<CloneObjectCreater>().Create(source, transform);
+        var component = clone.GetComponent<AudioSource>();
         component.volume = volume;
         component.loop = false;
     }

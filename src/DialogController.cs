@@ -104,15 +104,12 @@ public class DialogController : MonoBehaviour {
     return dialog;
   }
 
-  /// <summary>
-  /// The parameter is already a Transform, so the cast leaves it unchanged.
-  /// </summary>
-  public GameObject CreateBuyMatsuDialog(Transform ShopController){
+  public GameObject CreateBuyMatsuDialog(Transform parent){
     if(dialog!=null){
       DestroyShowingDialog();
     }
     dialog = Linker.Get<CloneObjectCreater>()
-      .Create(buyMatsuPrefab, ShopController as Transform);
+      .Create(buyMatsuPrefab, parent);
     dialog.GetComponent<RectTransform>().anchoredPosition3D = dialogPos;
     DialogUI myUI=dialog.GetComponent<DialogUI>();
     myUI.init(new DialogModel());
@@ -128,7 +125,7 @@ public class DialogController : MonoBehaviour {
       DestroyShowingDialog();
     }
     dialog = Linker.Get<CloneObjectCreater>()
-           .Create(snsPrefab, Linker.Get<MainSceneController>().transform.parent as Transform);
+           .Create(snsPrefab, Linker.Get<MainSceneController>().transform.parent);
     DialogUI myUI = dialog.GetComponent<DialogUI>();
     myUI.init(new DialogModel());
     myUI.ShowSprite(sprite);
@@ -144,7 +141,7 @@ public class DialogController : MonoBehaviour {
       DestroyShowingDialog();
     }
     dialog = Linker.Get<CloneObjectCreater>()
-           .Create(newPrefab, Linker.Get<MainSceneController>().transform.parent as Transform);
+           .Create(newPrefab, Linker.Get<MainSceneController>().transform.parent);
     DialogUI myUI=dialog.GetComponent<DialogUI>();
     myUI.init(new DialogModel());
     dialogOn = true;

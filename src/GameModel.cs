@@ -148,8 +148,7 @@ public class GameModel : MonoBehaviour {
 	public static IDictionary levelJson {
 		get {
 			// Parses the level JSON again on every read; callers should keep the result.
-			IDictionary levelDict = Json.Deserialize (_instance.level_json.text) as IDictionary;
-			return levelDict;
+			return Json.Deserialize (_instance.level_json.text) as IDictionary;
 		}
 	}
 
@@ -252,9 +251,9 @@ public class GameModel : MonoBehaviour {
 	}
 
 	private void LoadTipsJson() {
-		IList works = Json.Deserialize (tips_json.text) as IList;
-		foreach (var work in works) {
-			var dict = work as IDictionary;
+		IList tips = Json.Deserialize (tips_json.text) as IList;
+		foreach (var tip in tips) {
+			var dict = tip as IDictionary;
 			tipsMessages.Add(System.Convert.ToString(dict["tips_message"]));
 		}
 	}
@@ -301,10 +300,10 @@ public class GameModel : MonoBehaviour {
 					break;
 				case 2:
 				{
- 					int nothigClose = unlockItem.key % 10000 ;
+ 					int unlockCloseness = unlockItem.key % 10000 ;
 					NeetType neet = itemID2Neet( unlockItem.itemID );
 					double neetClose = neet.Closeness;
-					unlocked = nothigClose <= neetClose;
+					unlocked = unlockCloseness <= neetClose;
 				}
 					break;
 				// Conditions 3 to 6 never unlock anything.
@@ -325,23 +324,20 @@ public class GameModel : MonoBehaviour {
 					break;
 			}
 
-			if( unlocked == true ){
+			if( unlocked ){
 				recorder.AddItem( unlockItem.itemID, 1 );
 				getItemList.Add( unlockItem );
 
-				List<int> unlockItemIDListObj = unlockItem.unlockItemIDList;
-				if( unlockItemIDListObj == null ){
+				List<int> unlockItemIDList = unlockItem.unlockItemIDList;
+				if( unlockItemIDList == null ){
 					continue;
 				}
 				// Chained unlocks are granted without checking ownership and are not themselves
 				// checked for further chains.
-				foreach( int idObj in unlockItemIDListObj ){
-					int unlockItemID = System.Convert.ToInt32(idObj);
+				foreach( int unlockItemID in unlockItemIDList ){
 					ItemType unlockItemIDRef;
 					try {
-						unlockItemIDRef = System.Linq.Enumerable.First( itemList, (ItemType elem) =>{
-							return elem.itemID == unlockItemID;
-						} );
+						unlockItemIDRef = itemList.First( elem => elem.itemID == unlockItemID );
 						recorder.AddItem( unlockItemIDRef.itemID, 1 );
 						getItemList.Add( unlockItemIDRef );
 					} catch {
@@ -357,13 +353,13 @@ public class GameModel : MonoBehaviour {
 	}
 
 	public void CheckAutoUnlockList( ItemType item ){
-		List<int> unlockItemIDListObj = item.unlockItemIDList;
-		if( unlockItemIDListObj == null ){
+		List<int> unlockItemIDList = item.unlockItemIDList;
+		if( unlockItemIDList == null ){
 			return;
 		}
 
-		foreach( int idObj in unlockItemIDListObj ){
-			string id = idObj.ToString();
+		foreach( int unlockItemIDValue in unlockItemIDList ){
+			string id = unlockItemIDValue.ToString();
 
 			// Each ID's decimal digits are read as hex, so 256 becomes 0x256, unlike
 			// CheckUnlockImpl, which uses the ID as is.

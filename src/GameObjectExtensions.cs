@@ -42,7 +42,7 @@ public static class GameObjectExtensions
     /// </summary>
     public static GameObject AddChild(this GameObject self, GameObject prefab, string name = null, bool resetLayerFlag = false)
     {
-        var go = Object.Instantiate(prefab) as GameObject;
+        var go = Object.Instantiate(prefab);
         go.name = name == null ? prefab.name : name;
         // The recursive layer reset runs before parenting and uses self.layer, so self must be
         // non-null when resetLayerFlag is true.

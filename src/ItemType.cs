@@ -24,7 +24,7 @@ public class ItemType
     {
         itemID = Convert.ToInt32(item["id"].ToString(), 16);
 
-        switch ((itemID & 0xf0000))
+        switch (itemID & 0xf0000)
         {
             case 0x10000:
                 kind = Kind.Cloth;
@@ -86,8 +86,7 @@ public class ItemType
         {
             foreach (object id in unlockItemID_hex)
             {
-                int i = Convert.ToInt32(id);
-                unlockItemIDList.Add(i);
+                unlockItemIDList.Add(Convert.ToInt32(id));
             }
         }
     }

@@ -55,8 +55,7 @@ public class LoadingPageController : MonoBehaviour {
 		while (true) {
 			yield return new WaitForSeconds (waitOnceTime);
 
-			string textBox = loading.text;
-			loading.text = textBox + loadingList [startNumber];
+			loading.text += loadingList [startNumber];
 
 			startNumber++;
 			if (startNumber >= loadingList.Count) {

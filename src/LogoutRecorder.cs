@@ -21,7 +21,6 @@ public class LogoutRecorder : MonoBehaviour, IRecorder {
     }
     public void OnLoad(object source) {
        	IDictionary data = source as IDictionary;
-        object obj = data["logout_field_time"];
-        this.logoutTime = DateTimeSerializer.Deserialize( obj );
+        this.logoutTime = DateTimeSerializer.Deserialize( data["logout_field_time"] );
     }
 }

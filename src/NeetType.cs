@@ -221,9 +221,8 @@ public class NeetType
         int poseIndex = Pose.index;
         if(clothIndex == 6 && poseIndex > 7)
         {
-            int iIndex = 3;
             // Poses above 7 with the shifted clothing use pose index 7 when looking up faces.
-            poseIndex = 10 - iIndex;
+            poseIndex = 7;
         }
 
         IList faceLookup = GameModel.GetFaceLotTable();

@@ -144,22 +144,20 @@ public class StatusDataRecorder : MonoBehaviour, IRecorder {
     	return "status";
     }
     public object OnSave() {
-    	var outdata1 = new Hashtable();
-    	outdata1.Add("level",level);
-        outdata1.Add("total_exp",totalExp);
-        outdata1.Add("cache_exp",cacheExp);
-    	outdata1.Add("virtual_money",virtualMoney);
-        outdata1.Add("real_money",realMoney);
-    	outdata1.Add("selected_neet_name",selectedNeetName);
-    	outdata1.Add("add_exp_multiple",addExpMultiple);
-    	outdata1.Add("add_money_multiple",addMoneyMultipe);
-        outdata1.Add("bgm_off", bgmOff);
-        outdata1.Add("se_off", seOff);
-        outdata1.Add("neets", SaveNeets());
-        outdata1.Add("start_work_timing",DateTimeSerializer.Serialize(this.startWorkTiming));
+    	var outdata = new Hashtable();
+    	outdata.Add("level",level);
+        outdata.Add("total_exp",totalExp);
+        outdata.Add("cache_exp",cacheExp);
+    	outdata.Add("virtual_money",virtualMoney);
+        outdata.Add("real_money",realMoney);
+    	outdata.Add("selected_neet_name",selectedNeetName);
+    	outdata.Add("add_exp_multiple",addExpMultiple);
+    	outdata.Add("add_money_multiple",addMoneyMultipe);
+        outdata.Add("bgm_off", bgmOff);
+        outdata.Add("se_off", seOff);
+        outdata.Add("neets", SaveNeets());
+        outdata.Add("start_work_timing",DateTimeSerializer.Serialize(this.startWorkTiming));
 
-
-        Hashtable outdata = outdata1;
 
         if(runningWork != null) {
             outdata.Add("running_work",runningWork.GetMeta());
@@ -201,16 +199,16 @@ public class StatusDataRecorder : MonoBehaviour, IRecorder {
 
         var tmp = data["itemIDList"];
         if(tmp != null) {
-            var tmp2 = tmp as IList;
-            foreach(var item in tmp2) {
+            var list = tmp as IList;
+            foreach(var item in list) {
                 itemIDList.Add(Convert.ToInt32(item));
             }
         }
 
         tmp = data["itemNumList"];
         if(tmp != null) {
-            var tmp2 = tmp as IList;
-            foreach(var item in tmp2) {
+            var list = tmp as IList;
+            foreach(var item in list) {
 
                 itemNumList.Add(Convert.ToInt32(item));
             }
@@ -218,8 +216,8 @@ public class StatusDataRecorder : MonoBehaviour, IRecorder {
 
         tmp = data["newItemIDList"];
         if(tmp != null) {
-            var tmp2 = tmp as IList;
-            foreach(var item in tmp2) {
+            var list = tmp as IList;
+            foreach(var item in list) {
                 newItemIDList.Add(Convert.ToInt32(item));
             }
         }

@@ -128,11 +128,10 @@ namespace Ad
         /// </summary>
         public void Init()
         {
-            RewardBrotherController b = null;
-            b = Linker.Get<RewardBrotherController>();
+            var brother = Linker.Get<RewardBrotherController>();
 
             // ブラザー広告
-            b.CreateRewardBrotherAsObservable()
+            brother.CreateRewardBrotherAsObservable()
                 .Subscribe(brotherUI =>
                 {
                     Debug.Log("AdSelector CreateRewardBrotherAsObservable");
