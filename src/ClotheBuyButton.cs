@@ -143,7 +143,7 @@ public class ClotheBuyButton:MonoBehaviour {
 	private void ShowDialog(bool isMatsu) {
 		var dialog = Linker.Get<DialogController>().CreateDialog("購入確認", "購入しますか", true, Linker.Get<MainSceneController>().transform.parent);
 		dialog.GetComponent<DialogUI>().MyDialogModel.OnClickedDialogButton().Subscribe(yes =>{
-			if(yes == true){
+			if(yes){
 				RunBuy(isMatsu);
 			}
 			dialog.GetComponent<DialogUI>().OnClickCloseDialog(dontPlaySE:true);
@@ -191,7 +191,7 @@ public class ClotheBuyButton:MonoBehaviour {
 	private void ChangeClothe() {
 		// Compares by reference, so an equal but distinct ItemType instance still counts as a
 		// change.
-		if ((object)MainSceneController.ShowingNeet.MyNeetModel.type.Cloth == (object)ClotheType) {
+		if (MainSceneController.ShowingNeet.MyNeetModel.type.Cloth == ClotheType) {
 			Linker.Get<DialogController> ().CreateDialog (string.Empty, "もうこの服を着ているよ！", false, Linker.Get<MainSceneController>().transform.parent);
 			Debug.Log("同じ服着ているので、着替える必要なし");
 			return;

@@ -51,14 +51,14 @@ public class Download : MonoBehaviour {
         // Only the first child start wires progress and counts; later starts reuse those
         // subscriptions.
         levelFives.Select(a => a.StartAsObservable()).Merge().Take(1).Subscribe(_ => {
-            levelFives.Select(__ => __.Downloader.Progress.AsObservable()).Merge().Subscribe(__ =>
+            levelFives.Select(levelFive => levelFive.Downloader.Progress.AsObservable()).Merge().Subscribe(__ =>
             {
                 // Mean of the child progress values, e.g. 1.0 and 0.5 over two children gives
                 // 0.75.
-                progress.Value = levelFives.Select(___ => ___.Downloader.Progress.Value).Sum() / levelFives.Length;
+                progress.Value = levelFives.Select(levelFive => levelFive.Downloader.Progress.Value).Sum() / levelFives.Length;
             }).AddTo(disposable);
-            levelFives.Select(__ => __.Downloader.SucceedCount.AsObservable()).Merge().Subscribe(__ => {
-                succeedCount.Value = levelFives.Select(___ => ___.Downloader.SucceedCount.Value).Sum();
+            levelFives.Select(levelFive => levelFive.Downloader.SucceedCount.AsObservable()).Merge().Subscribe(__ => {
+                succeedCount.Value = levelFives.Select(levelFive => levelFive.Downloader.SucceedCount.Value).Sum();
             }).AddTo(disposable);
             OnStart();
         }).AddTo(disposable);

@@ -144,12 +144,12 @@ public class FukidashiUI:MonoBehaviour {
 			}
 
 			if (CheckMojiOffSetList (c)) {
-				if (c == 12290 || c == 12289) {
+				if (c == '。' || c == '、') {
 					startPos = new Vector3 (startPos.x + 27, startPos.y + 24, startPos.z);
-				} else if (c == 65281) {
+				} else if (c == '！') {
 					startPos = new Vector3 (startPos.x - 1.5f, startPos.y + 3, startPos.z);
 				}
-				else if (c == 8213) {
+				else if (c == '―') {
 					startPos = new Vector3 (startPos.x, startPos.y - 6, startPos.z);
 				} 
 				else {
@@ -162,16 +162,16 @@ public class FukidashiUI:MonoBehaviour {
 
 			var mes = Linker.Get<CloneObjectCreater> ().Create (textBoxPrefab, verticalMessageBoxsPos[currentTargetPos].transform);
 
-			if (c == 9829) {
+			if (c == '♥') {
 				mes.GetComponent<Text> ().font = font;
 			}
 
 			// Long marks and ellipses are rotated 90 degrees to run along the column.
-			if (c == 12540 ||  c == 8213 || c == 8230) {
+			if (c == 'ー' ||  c == '―' || c == '…') {
 				mes.transform.localEulerAngles = new Vector3 (0, 0, 90);
 				startPos = new Vector3(startPos.x + 5, startPos.y - 3, startPos.z);
 			}
-			if (c == 65374) {
+			if (c == '～') {
 				mes.transform.localEulerAngles = new Vector3 (0, 0, 90);
 				startPos = new Vector3(startPos.x, startPos.y - 2, startPos.z);
 			}
@@ -182,7 +182,7 @@ public class FukidashiUI:MonoBehaviour {
 			mes.transform.localScale = Vector3.one * 0.5f;
 
 			// The wave dash is shown as an ASCII tilde, rotated above.
-			if (c == 65374) {
+			if (c == '～') {
 				mes.GetComponent<Text> ().text = "~";
 			} else {
 				mes.GetComponent<Text> ().text = c.ToString ();

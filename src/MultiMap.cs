@@ -155,13 +155,9 @@ public class MultiMap<TKey, TValue>
     public IEnumerator<KeyValuePair<TKey, List<TValue>>> GetEnumerator()
     {
         // Changing the map during iteration throws, as with Dictionary.
-        using (var e = d.GetEnumerator())
+        foreach (var pair in d)
         {
-            while (e.MoveNext())
-            {
-                var pair = e.Current;
-                yield return new KeyValuePair<TKey, List<TValue>>(pair.Key, pair.Value);
-            }
+            yield return pair;
         }
     }
 }

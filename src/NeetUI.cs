@@ -78,7 +78,7 @@ public class NeetUI : MonoBehaviour
 			this.onClicked.OnNext(Unit.Default);
 		}
 
-		if(this.tweenRunning == true){
+		if(this.tweenRunning){
 			Debug.Log("neet tween is running");
 			return;
 		}
@@ -99,7 +99,7 @@ public class NeetUI : MonoBehaviour
 	}
 
 	private void ShowTapAnimaiton(){
-		if(this.tweenRunning == true){
+		if(this.tweenRunning){
 			return;
 		}
 		this.tweenRunning = true;

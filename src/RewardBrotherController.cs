@@ -18,7 +18,7 @@ public class RewardBrotherController : MonoBehaviour {
 
     public bool BrotherIsLiving{
         get{
-            return brother == null ? false: true;
+            return brother != null;
         }
     }
 

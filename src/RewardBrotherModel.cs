@@ -52,18 +52,18 @@ public class RewardBrotherModel
         string rewardTypeName = LotteryRewardType();
         int reward = GetReward(rewardTypeName);
 
-        string rewardType = string.Empty;
+        string unitSuffix = string.Empty;
 
         if (rewardTypeName == "松"){
-            rewardType = "個\n獲得できるよ";
+            unitSuffix = "個\n獲得できるよ";
         }else if (rewardTypeName == "赤塚札"){
-            rewardType = "枚\n獲得できるよ";
+            unitSuffix = "枚\n獲得できるよ";
         }else{
-            rewardType = "\n獲得できるよ";
+            unitSuffix = "\n獲得できるよ";
         }
         // The unit suffix chosen above depends on the type, so a new reward type needs its own
         // branch there as well as in GiveReward and GetReward.
-        var dialog = ShowDialog("ラッキーチャンス！", "動画を見たら\n" +rewardTypeName + "を" + reward + rewardType);
+        var dialog = ShowDialog("ラッキーチャンス！", "動画を見たら\n" +rewardTypeName + "を" + reward + unitSuffix);
 
         dialog.GetComponent<DialogUI>().MyDialogModel.OnClickedDialogButton().Subscribe(yes =>
         {

@@ -21,8 +21,6 @@ public class ShoppingCenter : MonoBehaviour
 
 	public Kind kind = Kind.Matsu;
 
-    static Action <long> bay;
-
 	public void Init() {
 
 		/// Prevent ShoppingCenter from running twice
@@ -108,14 +106,10 @@ public class ShoppingCenter : MonoBehaviour
         }else{
 
 
-            if(ShoppingCenter.bay == null){
-                    ShoppingCenter.bay = __ => {
-                        Linker.Get<ShopPageController>().OnClickMatsuShop();
-                    };
-                }
-
             Observable.TimerFrame(1, FrameCountType.Update)
-            .Subscribe(ShoppingCenter.bay)
+            .Subscribe(_ => {
+                Linker.Get<ShopPageController>().OnClickMatsuShop();
+            })
             .AddTo(this.gameObject);
 
 

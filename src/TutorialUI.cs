@@ -43,7 +43,7 @@ public class TutorialUI : MonoBehaviour {
 	private void MovePage(float distance){
 		// Stops further page moves until the current slide ends; every early return clears it
 		// again.
-		if(this.isMoving == true){
+		if(this.isMoving){
 			return;
 		}
 		this.isMoving = true;

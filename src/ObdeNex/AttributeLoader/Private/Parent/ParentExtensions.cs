@@ -6,8 +6,6 @@ namespace ObdeNex.AttributeLoader.Private.Parent
 {
     public static class ParentExtensions
     {
-        static System.Func<Transform, GameObject> bad;
-
         public static Object[] LoadObjects(this CoreFinder core, MonoBehaviour mono,
                                             bool includeInactive, System.Type type)
         {
