@@ -1,4 +1,4 @@
-// Jobs 12, 13 and 15: the reward brother and his video ad, the ad doubling a work's reward, the news ad in the
+// The reward brother and his video ad, the ad doubling a work's reward, the news ad in the
 // web view, the screenshot and its sharing; and the rules they rest on (the reward draw, its amounts, the escaping).
 using System;
 using System.IO;

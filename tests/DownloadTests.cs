@@ -1,4 +1,4 @@
-// Job 14: downloads from level 5 (versions and bundles from the resources server stand-in, the downloading page,
+// Downloads from level 5 (versions and bundles from the resources server stand-in, the downloading page,
 // the retry dialog, the bundle's sprites on the character), and the rules of DownloadURL and Downloader.
 using System;
 using System.IO;

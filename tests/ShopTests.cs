@@ -1,4 +1,4 @@
-// Jobs 8 (the shop: drinks, outfits, matsu through billing) and 9 (the outfit library), and the rules they rest on:
+// The shop (drinks, outfits, matsu through billing) and the outfit library, and the rules they rest on:
 // the drink packs and prices, the outfit price labels and blocker, the completion rate.
 using System;
 using System.Collections;

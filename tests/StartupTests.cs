@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Game;
 
-// Jobs 2, 3 and 5: start-up with the login gamble, character select (and reselect from the settings page), flicking between the rooms.
+// Start-up with the login gamble, character select (and reselect from the settings page), flicking between the rooms.
 public class StartupTests
 {
 	static bool Active(object page, string field) { return Build.Get<GameObject>(page, field).activeSelf; }

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Jobs 4 (tapping the character) and 17 (coins), and the rules they rest on.
+// Tapping the character and the coins, and the rules they rest on.
 public class TapTests
 {
 	static Transform Room { get { return Object.FindObjectOfType<RoomsController>().MoveObject; } }
