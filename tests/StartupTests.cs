@@ -79,7 +79,7 @@ public class StartupTests
 		Assert.Equal(4, Object.FindObjectsOfType<WorkUI>().Length);
 		Assert.Equal(after.ToString(), Label(Find<RoomsController>(), "money"));
 		Do("pause");
-		Assert.Contains("\"virtual_money\":" + after + ",", SavedText());
+		Assert.Matches("\"virtual_money\":" + after + "[,}]", SavedText());
 		Assert.Empty(Engine.Exceptions);
 	}
 

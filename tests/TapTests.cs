@@ -138,7 +138,7 @@ public class TapTests
 		Assert.Equal(0, pool.childCount);
 		Assert.Equal("2", Game.Label(rooms, "money"));
 		Player.Execute("pause");
-		Assert.Contains("\"virtual_money\":2", Game.SavedText());
+		Assert.Matches("\"virtual_money\":2[,}]", Game.SavedText());
 		Assert.Empty(Engine.Exceptions);
 	}
 
