@@ -54,6 +54,9 @@ public static class Game
 		return Start(commands.ToArray());
 	}
 
+	/// <summary>Restarts on the same save, passes the title to the main page and runs the commands there.</summary>
+	public static void Restart(params string[] more) { Player.Stop(); Player.Start(new StringWriter()); Do("wait 6", "tap", "wait 3"); Do(more); }
+
 	/// <summary>Runs more commands in the game already started.</summary>
 	public static void Do(params string[] commands) { foreach (var c in commands) Player.Execute(c); }
 

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -15,8 +14,6 @@ public class SettingsTests
 		return UnityEngine.Object.FindObjectOfType<AudioPlayerConsole>().transform.Cast<Transform>()
 			.Where(t => t.gameObject.activeSelf && t.GetComponent<AudioSource>().isPlaying).Select(t => t.name).ToArray();
 	}
-
-	static void Restart() { Player.Stop(); Player.Start(new StringWriter()); Do("wait 5", "tap", "wait 1"); }
 
 	[Fact]
 	public void SettingsToggleSoundKeepTheFlagsAndOpenHelpAndAppList()

@@ -69,9 +69,7 @@ public class StartupTests
 		Game.Status.GetNeet("Osomatsu").IncreaseCloseness(closeness);
 		Game.Status.Level = 4;
 		Game.Status.VirtualMoney = money;
-		Player.Stop();
-		Player.Start(new StringWriter());
-		Do("wait 6", "tap", "wait 3", "click RoomsController.ShowWorkList");
+		Restart("click RoomsController.ShowWorkList");
 		Assert.Equal(message, Label(Find<DialogUI>(), "message"));
 		Assert.Empty(Object.FindObjectsOfType<WorkUI>());
 

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using UnityEngine;
@@ -10,8 +9,6 @@ using static Game;
 public class WorkTests
 {
 	static bool Active(Component c, string child) { var t = c.transform.Find(child); return t != null && t.gameObject.activeSelf; }
-	/// <summary>Restarts on the same save and passes the title and the login bonus to the main page.</summary>
-	static void Restart() { Player.Stop(); Player.Start(new StringWriter()); Do("wait 6", "tap", "wait 3", "click DialogUI.OnClickCloseDialog"); }
 
 	/// <summary>Moves the saved start of the running work back so that it ends within a moment of real time.</summary>
 	static void EndsSoon(double left) { Game.Status.StartWorkTiming = DateTime.UtcNow.AddSeconds(left - 10); }
@@ -49,7 +46,7 @@ public class WorkTests
 		// Quit while it runs; the next start resumes it from the saved start time.
 		EndsSoon(0.6);
 		Game.Status.DrinkCount = 1;
-		Restart();
+		Restart("click DialogUI.OnClickCloseDialog");
 		Assert.Equal("袋詰め", WorksController.runningWork.Value.WorkType.FetchWorkName());
 		Assert.NotNull(Find<TimerUI>());
 		UntilCompleted();
@@ -69,7 +66,7 @@ public class WorkTests
 		Game.NewGameWith("Choromatsu", "click TutorialUI.OnClickClose");
 		Game.Status.RuningWork = GameModel.instance.AllWorkTypes[0];
 		EndsSoon(1.5);
-		Restart();
+		Restart("click DialogUI.OnClickCloseDialog");
 		Do("click RoomsController.ShowWorkList", "click WorkUI#2.OnClick");
 		Thread.Sleep(1600);
 		Do("wait 0.3");
@@ -109,7 +106,7 @@ public class WorkTests
 		Assert.Equal("30", Label(Find<WorkListPage>(), "akatsukasatsuText"));
 
 		// An unlocked work is kept on the next start.
-		Restart();
+		Restart("click DialogUI.OnClickCloseDialog");
 		Do("click RoomsController.ShowWorkList");
 		Assert.False(Active(UnityEngine.Object.FindObjectsOfType<WorkUI>()[2], "lockCover"));
 		Assert.Empty(Engine.Exceptions);
